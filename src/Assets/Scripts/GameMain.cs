@@ -250,7 +250,7 @@ public class GameMain : MonoBehaviour
 		List<SpinnerData> list = new List<SpinnerData> ();
 		st.spArray = list.ToArray ();
 		string jsonText = JsonMapper.ToJson (st);
-		System.IO.File.WriteAllText (Application.dataPath + "\\Resources\\config.json", jsonText, System.Text.Encoding.UTF8);
+		System.IO.File.WriteAllText (Application.dataPath + "/Resources/config.json", jsonText, System.Text.Encoding.UTF8);
 		Debug.Log ("JsonBuildBtnOnClick:" + jsonText);
 	}
 
@@ -271,6 +271,11 @@ public class GameMain : MonoBehaviour
 	void RotateStoped ()
 	{
 		Debug.Log ("RotateStoped");
+		int laps = mCurrSpinner.GetLapCount ();
+		if (laps > PlayerPrefs.GetInt ("best_score", 0)) {
+			PlayerPrefs.SetInt ("best_score", laps);
+			mBestScoreLabel.text = "Best:" + laps;
+		}
 	}
 
 	void Update ()

@@ -103,10 +103,10 @@ public class Scene
 
 	public bool Click (string button)
 	{
-		if (!mButtons.ContainsKey (button) || !mButtons [button].button.activeInHierarchy) {
+		if (!mButtons.TryGetValue (button, out var shown) || !shown.button.activeInHierarchy) {
 			return false;
 		}
-		mButtons [button].onClick ();
+		shown.onClick ();
 		return Wait (FRAME);
 	}
 

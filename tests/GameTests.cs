@@ -117,6 +117,10 @@ public class GameTests
 		Assert.True (audio.isPlaying);
 		mScene.Wait (0.2f);
 		Assert.False (audio.isPlaying);
+		mScene.Spinner ().GetComponent<SpinnerCtrl> ().UpdateAngelSpeed (6);
+		PlayerLoop.Frame (1f / 30);
+		PlayerLoop.Frame (1f / 30);
+		Assert.False (audio.isPlaying);
 	}
 
 	[Fact]

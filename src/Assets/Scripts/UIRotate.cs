@@ -34,7 +34,7 @@ public class UIRotate : MonoBehaviour
 			mTrans.Rotate (new Vector3 (0, 0, angel));
 			SetPitchBySpeed (Mathf.Abs (mCurrSpeed));
 
-			if (Mathf.Abs (mCurrSpeed) <= STOP_SPEED) {
+			if (Mathf.Abs (mCurrSpeed) <= STOP_SPEED || Mathf.Abs (mCurrSpeed) <= Time.deltaTime * RESISTANCE) {
 				StopRotate ();
 			} else {
 				mCurrSpeed -= Time.deltaTime * RESISTANCE * Mathf.Sign (mCurrSpeed);

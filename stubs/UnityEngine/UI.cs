@@ -40,26 +40,22 @@ namespace UnityEngine.EventSystems
 		public Camera enterEventCamera;
 	}
 
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IDragHandler : IEventSystemHandler
+	public interface IDragHandler
 	{
 		void OnDrag (PointerEventData eventData);
 	}
 
-	public interface IBeginDragHandler : IEventSystemHandler
+	public interface IBeginDragHandler
 	{
 		void OnBeginDrag (PointerEventData eventData);
 	}
 
-	public interface IPointerDownHandler : IEventSystemHandler
+	public interface IPointerDownHandler
 	{
 		void OnPointerDown (PointerEventData eventData);
 	}
 
-	public interface IPointerUpHandler : IEventSystemHandler
+	public interface IPointerUpHandler
 	{
 		void OnPointerUp (PointerEventData eventData);
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class SpinnerPanel : MonoBehaviour,IDragHandler,IEventSystemHandler,IBeginDragHandler,IPointerDownHandler,IPointerUpHandler
+public class SpinnerPanel : MonoBehaviour,IDragHandler,IBeginDragHandler,IPointerDownHandler,IPointerUpHandler
 {
 	private enum TouchState
 	{
@@ -21,7 +21,7 @@ public class SpinnerPanel : MonoBehaviour,IDragHandler,IEventSystemHandler,IBegi
 	private Vector2 mFirstPos = Vector2.zero;
 	private Vector2 mCenterPos = Vector2.zero;
 	private GameMain mGm;
-	private SpinnerPanel.TouchState mTouchState;
+	private TouchState mTouchState;
 	private float mLastPosTime;
 	private float mFirstPosTime;
 	private SpinnerCtrl mSpinnerCtrl;

@@ -85,7 +85,7 @@ public class SpinnerPanel : MonoBehaviour,IDragHandler,IBeginDragHandler,IPointe
 		mStart = false;
 	}
 
-	private float ClaAngel (Vector2 startPos, Vector2 endPos)
+	private float CalAngel (Vector2 startPos, Vector2 endPos)
 	{
 		float cc = CalCC (startPos, endPos, mCenterPos);
 		float targetAngle = Vector2.Angle (startPos - mCenterPos, endPos - mCenterPos) * Mathf.Sign (cc);
@@ -116,7 +116,7 @@ public class SpinnerPanel : MonoBehaviour,IDragHandler,IBeginDragHandler,IPointe
 				return;
 			}
 
-			float currAngel = ClaAngel (mLastPos, position);
+			float currAngel = CalAngel (mLastPos, position);
 			mSpinnerCtrl.UpdateAngelSpeed (currAngel / deltaTime);
 		}
 		if (mInRange) {//else out of range and still rotating, will be stoped.

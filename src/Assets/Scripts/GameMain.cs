@@ -101,8 +101,7 @@ public class GameMain : MonoBehaviour
 	{
 		string customPath = Application.streamingAssetsPath + "/custom.json";
 		string configPath = Application.streamingAssetsPath + "/config.json";
-		string path = null;
-		path = configPath;
+		string path = configPath;
 		Debug.Log ("LoadConfig path:" + path);
 		WWW www = new WWW (path);
 

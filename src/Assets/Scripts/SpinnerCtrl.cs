@@ -209,8 +209,6 @@ public class SpinnerCtrl : MonoBehaviour
 
 	double vectorDistance (Vector2 a, Vector2 b)
 	{
-		double distance = 0;
-		distance = Math.Sqrt (((a.x - b.x) * (a.x - b.x)) + ((a.y - b.y) * (a.y - b.y)));
-		return distance;
+		return Math.Sqrt (((a.x - b.x) * (a.x - b.x)) + ((a.y - b.y) * (a.y - b.y)));
 	}
 }
